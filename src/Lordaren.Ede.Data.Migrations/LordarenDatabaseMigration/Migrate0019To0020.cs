@@ -1,0 +1,130 @@
+using GallaTor.Data.SqlServer;
+using Lordaren.Core.Data;
+using System;
+
+namespace Lordaren.Ede.Data.Migrations
+{
+    internal class Migrate0019To0020 : BaseSqlServerDapperUpdater
+    {
+        #region Constructor
+
+        public Migrate0019To0020(IServiceProvider serviceProvider)
+            : base(LordarenDatabases.EdeNew, serviceProvider)
+        {
+            this.AddNeighborDbRequirement(LordarenDatabases.ArsoePerf, 1);
+
+        }
+
+        #endregion // Constructor
+
+        #region Methods
+
+        protected override void FillSqlCommands()
+        {
+            Create_Remotes();
+            Create_BOCLUL();
+            Create_ULCLDB();
+            Create_CHEZOO();
+            Create_ULTYCO();
+            Create_CHCCPO();
+            Create_BUL_BOVIUL();
+        }
+
+        private void Create_Remotes()
+        {
+            string databaseName = DBStore.DatabaseName(LordarenDatabases.ArsoePerf);
+            base.EnqueueCreateSynonym("remote", databaseName, "arsoe", "BOCLUL");
+            base.EnqueueCreateSynonym("remote", databaseName, "arsoe", "ULCLDB");
+            base.EnqueueCreateSynonym("remote", databaseName, "arsoe", "CHEZOO");
+            base.EnqueueCreateSynonym("remote", databaseName, "arsoe", "ULTYCO");
+            base.EnqueueCreateSynonym("remote", databaseName, "arsoe", "CHCCPO");
+            base.EnqueueCreateSynonym("remote", databaseName, "arsoe", "BUL_BOVIUL");
+        }
+
+        private void Create_BOCLUL()
+        {
+            string commandText =
+    @"CREATE VIEW arsoe.BOCLUL
+AS
+  SELECT *
+  FROM remote.arsoe_BOCLUL;";
+            base.EnqueueWithInfo(commandText);
+        }
+
+        private void Create_ULCLDB()
+        {
+            string commandText =
+    @"CREATE VIEW arsoe.ULCLDB
+AS
+  SELECT *
+  FROM remote.arsoe_ULCLDB;";
+            base.EnqueueWithInfo(commandText);
+        }
+
+        private void Create_CHEZOO()
+        {
+            string commandText =
+    @"CREATE VIEW arsoe.CHEZOO
+AS
+  SELECT *
+  FROM remote.arsoe_CHEZOO;";
+            base.EnqueueWithInfo(commandText);
+        }
+
+        private void Create_ULTYCO()
+        {
+            string commandText =
+    @"CREATE VIEW arsoe.ULTYCO
+AS
+  SELECT *
+  FROM remote.arsoe_ULTYCO;";
+            base.EnqueueWithInfo(commandText);
+
+            commandText =
+    @"CREATE PROCEDURE arsoe.sp_get_ULTYCO_CheptelDt
+       @Cheptel char(8),
+       @DtRech date
+AS
+BEGIN
+  SELECT * FROM arsoe.ULTYCO
+  WHERE ((Cheptel=@Cheptel) AND (COSU=0)
+     AND (((DACOCL<=@DtRech) AND (DAFICL IS NULL))
+       OR ((DACOCL<=@DtRech) AND (DAFICL>=@DtRech))))
+END";
+            base.EnqueueWithInfo(commandText);
+
+            commandText =
+    @"CREATE PROCEDURE arsoe.sp_getcol_ULTYCO
+       @Cheptel char(8)
+AS
+BEGIN
+  SELECT * FROM arsoe.ULTYCO
+  WHERE (Cheptel=@Cheptel) AND (COSU=0)
+  ORDER BY DACOCL ASC
+END";
+            base.EnqueueWithInfo(commandText);
+        }
+
+        private void Create_CHCCPO()
+        {
+            string commandText =
+    @"CREATE VIEW arsoe.CHCCPO
+AS
+  SELECT *
+  FROM remote.arsoe_CHCCPO;";
+            base.EnqueueWithInfo(commandText);
+        }
+
+        private void Create_BUL_BOVIUL()
+        {
+            string commandText =
+    @"CREATE VIEW arsoe.BUL_BOVIUL
+AS
+  SELECT *
+  FROM remote.arsoe_BUL_BOVIUL;";
+            base.EnqueueWithInfo(commandText);
+        }
+
+        #endregion // Methods
+    }
+}
