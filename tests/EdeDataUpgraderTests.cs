@@ -42,6 +42,8 @@ namespace Lordaren.Ede.Data.Tests
             Assert.Equal("CREATE USER gestipg_v5 FOR LOGIN [gestipg_v5] WITH DEFAULT_SCHEMA = dbo;", server.Batches[0]);
             Assert.Contains("CREATE SYNONYM [remote].[auth_APPLICATIONS] FOR [Lordaren_InfraElevage].[auth].[APPLICATIONS]", server.Batches);
             Assert.StartsWith("ALTER VIEW arsoe.ANRG", server.Batches[^1]);
+            var views = server.Batches.Where(sql => sql.StartsWith("CREATE VIEW ")).Select(sql => sql.Split()[2]).ToList();
+            Assert.DoesNotContain(server.Batches, sql => views.Any(view => sql.Contains($"TRUNCATE TABLE {view};")));
         }
 
         [Fact]

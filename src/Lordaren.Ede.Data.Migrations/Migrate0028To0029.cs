@@ -531,7 +531,7 @@ internal class Migrate0028To0029 : BaseSqlServerDapperUpdater
             "BEGIN" + Environment.NewLine +
             Environment.NewLine +
             "  -- Vidage de la table stats.CL_BILAN_ACTIVITE" + Environment.NewLine +
-            "  TRUNCATE TABLE stats.CL_BILAN_ACTIVITE;" + Environment.NewLine +
+            "  DELETE FROM stats.CL_BILAN_ACTIVITE;" + Environment.NewLine +
             Environment.NewLine +
             "  -- Insertion des données à partir de arsoe.CL_ACTIVITE" + Environment.NewLine +
             "  INSERT INTO stats.CL_BILAN_ACTIVITE" + Environment.NewLine +

@@ -121,7 +121,7 @@ AS
   SELECT p.Id AS IdDroitAffecte,
          p.RoleId AS CdProfil,
          r.ApplicationId AS CdApplication,
-         p.RessourceId AS CdTypeDroit,
+         r.Code AS CdTypeDroit,
          p.Acces,
          p.Visualisation,
          p.Execution,

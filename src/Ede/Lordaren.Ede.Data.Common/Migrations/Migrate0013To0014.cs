@@ -300,7 +300,7 @@ BEGIN
 
                SET @Nb = (SELECT COUNT(*)
                FROM ref.EQUA_ETABLISSEMENT
-               WHERE ((IdEtabEquarissage=@CdEtabEquarissage) AND (DtDebutActivite>=@DtDebut)) OR ((IdEtabEquarissage=@CdEtabEquarissage) AND ((DtFinActivite IS NULL) OR (DtFinActivite<=@DtFin))))
+               WHERE ((IdEtabEquarissage=@CdEtabEquarissage) AND (DtDebutActivite>=@DtDebut)) OR ((IdEtabEquarissage=@CdEtabEquarissage) AND ((DtFinActivite IS NOT NULL) AND (DtFinActivite<=@DtFin))))
 
           END
 
@@ -331,7 +331,7 @@ BEGIN
 
                SET @Nb = (SELECT COUNT(*)
                FROM ref.EQUA_ETABLISSEMENT
-               WHERE ((IdEtabEquarissage=@CdEtabEquarissage) AND (DtDebutActivite>=@DtDebutValidite)) OR ((IdEtabEquarissage=@CdEtabEquarissage) AND ((DtFinActivite IS NULL) OR (DtFinActivite<=@DtFinValidite))))
+               WHERE ((IdEtabEquarissage=@CdEtabEquarissage) AND (DtDebutActivite>=@DtDebutValidite)) OR ((IdEtabEquarissage=@CdEtabEquarissage) AND ((DtFinActivite IS NOT NULL) AND (DtFinActivite<=@DtFinValidite))))
 
           END
 
