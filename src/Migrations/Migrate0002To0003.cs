@@ -43,14 +43,14 @@ internal class Migrate0002To0003 : BaseSqlServerDapperUpdater
 
     private void Create_Remotes()
     {
-        var dbEleveage = DBStore.DatabaseName(LordarenDatabases.Elevage);
+        var dbElevage = DBStore.DatabaseName(LordarenDatabases.Elevage);
 
-        EnqueueCreateSynonym("remote", dbEleveage, "ref", "INSEE_ARRONDISSEMENT");
-        EnqueueCreateSynonym("remote", dbEleveage, "ref", "INSEE_CANTON");
-        EnqueueCreateSynonym("remote", dbEleveage, "ref", "INSEE_COMMUNE");
-        EnqueueCreateSynonym("remote", dbEleveage, "ref", "INSEE_DEPARTEMENT");
-        EnqueueCreateSynonym("remote", dbEleveage, "ref", "INSEE_REGION");
-        EnqueueCreateSynonym("remote", dbEleveage, "ref", "V_INSEE_COMMUNE");
+        EnqueueCreateSynonym("remote", dbElevage, "ref", "INSEE_ARRONDISSEMENT");
+        EnqueueCreateSynonym("remote", dbElevage, "ref", "INSEE_CANTON");
+        EnqueueCreateSynonym("remote", dbElevage, "ref", "INSEE_COMMUNE");
+        EnqueueCreateSynonym("remote", dbElevage, "ref", "INSEE_DEPARTEMENT");
+        EnqueueCreateSynonym("remote", dbElevage, "ref", "INSEE_REGION");
+        EnqueueCreateSynonym("remote", dbElevage, "ref", "V_INSEE_COMMUNE");
     }
     #endregion
 

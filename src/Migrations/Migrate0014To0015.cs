@@ -15,9 +15,9 @@ namespace Lordaren.Ede.Data.Migrations {
         }
 
         private void Create_Remotes() {
-            String dbp1 = this.DBStore.DatabaseName(LordarenDatabases.ArsoeIpg);
-            this.EnqueueCreateSynonym("remote", dbp1, "arsoe", "MVT");
-            this.EnqueueCreateSynonym("remote", dbp1, "arsoe", "V_MVT_ELEVEUR_BOVIN_ACTIF");
+            String arsoeIpgDbName = this.DBStore.DatabaseName(LordarenDatabases.ArsoeIpg);
+            this.EnqueueCreateSynonym("remote", arsoeIpgDbName, "arsoe", "MVT");
+            this.EnqueueCreateSynonym("remote", arsoeIpgDbName, "arsoe", "V_MVT_ELEVEUR_BOVIN_ACTIF");
         } //Create_Remotes
 
         private void Create_MVT() {

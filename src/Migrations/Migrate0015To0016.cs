@@ -15,9 +15,9 @@ namespace Lordaren.Ede.Data.Migrations {
         }
 
         private void Create_Remotes() {
-            String dbp1 = this.DBStore.DatabaseName(LordarenDatabases.ArsoeIpg);
-            this.EnqueueCreateSynonym("remote", dbp1, "arsoe", "IPGMOU");
-            this.EnqueueCreateSynonym("remote", dbp1, "arsoe", "OPE");
+            String arsoeIpgDbName = this.DBStore.DatabaseName(LordarenDatabases.ArsoeIpg);
+            this.EnqueueCreateSynonym("remote", arsoeIpgDbName, "arsoe", "IPGMOU");
+            this.EnqueueCreateSynonym("remote", arsoeIpgDbName, "arsoe", "OPE");
         } //Create_Remotes
 
         private void Create_IPGMOU() {
