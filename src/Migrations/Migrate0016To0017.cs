@@ -46,54 +46,49 @@ namespace Lordaren.Ede.Data.Migrations
 
         private void Create_CMO()
         {
-            string commandText =
+            base.EnqueueWithInfo(
     @"CREATE VIEW arsoe.CMO
 AS
   SELECT *
-  FROM remote.arsoe_CMO;";
-            base.EnqueueWithInfo(commandText);
+  FROM remote.arsoe_CMO;");
         }
 
         private void Create_COF()
         {
-            string commandText =
+            base.EnqueueWithInfo(
     @"CREATE VIEW arsoe.COF
 AS
   SELECT *
-  FROM remote.arsoe_COF;";
-            base.EnqueueWithInfo(commandText);
+  FROM remote.arsoe_COF;");
         }
 
         private void Create_LCM()
         {
-            string commandText =
+            base.EnqueueWithInfo(
     @"CREATE VIEW arsoe.LCM
 AS
   SELECT *
-  FROM remote.arsoe_LCM;";
-            base.EnqueueWithInfo(commandText);
+  FROM remote.arsoe_LCM;");
         }
 
         private void Create_REFREP()
         {
-            string commandText =
+            base.EnqueueWithInfo(
     @"CREATE VIEW arsoe.REFREP
 AS
   SELECT *
-  FROM remote.arsoe_REFREP;";
-            base.EnqueueWithInfo(commandText);
+  FROM remote.arsoe_REFREP;");
         }
 
         private void Create_SKB()
         {
-            string commandText =
+            base.EnqueueWithInfo(
     @"CREATE VIEW arsoe.SKB
 AS
   SELECT *
-  FROM remote.arsoe_SKB;";
-            base.EnqueueWithInfo(commandText);
+  FROM remote.arsoe_SKB;");
 
-            commandText =
+            base.EnqueueWithInfo(
     @"CREATE PROCEDURE arsoe.sp_get_SKB_Naiss
        @CpBovin char(2),
        @Bovin varchar(12)
@@ -102,9 +97,8 @@ BEGIN
   SELECT *
   FROM arsoe.SKB
   WHERE ((TypeBou=4) AND (CpBovin=@CpBovin) AND (Bovin=@Bovin))
-END";
-            base.EnqueueWithInfo(commandText);
-            commandText =
+END");
+            base.EnqueueWithInfo(
 @"CREATE PROCEDURE arsoe.sp_getcol_Bilan_SKB_Conventionelle
 	@DtMin date,
 	@DtMax date,
@@ -124,10 +118,9 @@ BEGIN
 	GROUP BY Cheptel, TypeBou, Electro
     ORDER BY Cheptel;
 
-END";
-            base.EnqueueWithInfo(commandText);
+END");
 
-            commandText =
+            base.EnqueueWithInfo(
 @"CREATE PROCEDURE arsoe.sp_getcol_Bilan_SKB_Electronique
 	@DtMin date,
 	@DtMax date,
@@ -147,10 +140,9 @@ BEGIN
 	GROUP BY Cheptel, TypeBou, Electro
     ORDER BY Cheptel;
 
-END";
-            base.EnqueueWithInfo(commandText);
+END");
 
-            commandText =
+            base.EnqueueWithInfo(
 @"CREATE PROCEDURE arsoe.sp_getcol_SKB_ForListe_Conv
 	@DtMin date,
     @DtMax date,
@@ -168,10 +160,9 @@ BEGIN
        AND (TDRetour IS NULL))
     ORDER BY TDComm ASC, Bovin ASC;
 
-END";
-            base.EnqueueWithInfo(commandText);
+END");
 
-            commandText =
+            base.EnqueueWithInfo(
 @"CREATE PROCEDURE arsoe.sp_getcol_SKB_ForListe_Elec
 	@DtMin date,
     @DtMax date,
@@ -190,10 +181,9 @@ BEGIN
        AND (TDRetour IS NULL))
     ORDER BY TDComm ASC, Bovin ASC;
 
-END";
-            base.EnqueueWithInfo(commandText);
+END");
 
-            commandText =
+            base.EnqueueWithInfo(
 @"CREATE PROCEDURE arsoe.sp_getcol_SKB_Naiss
        @Cheptel char(8),
        @Disponible bit,
@@ -205,28 +195,25 @@ BEGIN
       OR ((TDLivr Is Not Null) AND (TypeBou=4) AND (Cheptel=@Cheptel) AND ((TDaUtil is Null) OR ((TDaUtil is not Null) AND (CodUtil=5))) AND (@Disponible=1))
         )
   ORDER BY TDAttribution ASC, Bovin ASC
-END";
-            base.EnqueueWithInfo(commandText);
+END");
 
         }
 
         private void Create_Views()
         {
-            string commandText =
+            base.EnqueueWithInfo(
     @"CREATE VIEW arsoe.V_BOUCLES_BOVINES
 AS
   SELECT *
-  FROM remote.arsoe_V_BOUCLES_BOVINES;";
-            base.EnqueueWithInfo(commandText);
+  FROM remote.arsoe_V_BOUCLES_BOVINES;");
 
-            commandText =
+            base.EnqueueWithInfo(
     @"CREATE VIEW arsoe.V_BOUCLES_NAISSANCES_LIVREES
 AS
   SELECT *
-  FROM remote.arsoe_V_BOUCLES_NAISSANCES_LIVREES;";
-            base.EnqueueWithInfo(commandText);
+  FROM remote.arsoe_V_BOUCLES_NAISSANCES_LIVREES;");
 
-            commandText =
+            base.EnqueueWithInfo(
     @"CREATE PROCEDURE arsoe.sp_getcol_SKB_CheptelDt
        @NumCheptel varchar(8),
        @MinDtAttribution date,
@@ -248,22 +235,19 @@ BEGIN
          ((CodUtil='1') AND (TDaUtil>@MaxDtAttribution))
         );
 
-END";
-            base.EnqueueWithInfo(commandText);
+END");
 
-            commandText =
+            base.EnqueueWithInfo(
     @"CREATE VIEW arsoe.V_STOCK_ELEVEUR_DISPO
 AS
   SELECT *
-  FROM remote.arsoe_V_STOCK_ELEVEUR_DISPO;";
-            base.EnqueueWithInfo(commandText);
+  FROM remote.arsoe_V_STOCK_ELEVEUR_DISPO;");
 
-            commandText =
+            base.EnqueueWithInfo(
     @"CREATE VIEW arsoe.V_REBOUCLAGES
 AS
   SELECT *
-  FROM remote.arsoe_V_REBOUCLAGES;";
-            base.EnqueueWithInfo(commandText);
+  FROM remote.arsoe_V_REBOUCLAGES;");
         }
 
         #endregion // Methods

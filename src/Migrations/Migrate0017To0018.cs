@@ -35,22 +35,20 @@ namespace Lordaren.Ede.Data.Migrations
 
         private void Create_ENV()
         {
-            string commandText =
+            base.EnqueueWithInfo(
     @"CREATE VIEW arsoe.ENV
 AS
   SELECT *
-  FROM remote.arsoe_ENV;";
-            base.EnqueueWithInfo(commandText);
+  FROM remote.arsoe_ENV;");
         }
 
         private void Create_RET()
         {
-            string commandText =
+            base.EnqueueWithInfo(
     @"CREATE VIEW arsoe.RET
 AS
   SELECT *
-  FROM remote.arsoe_RET;";
-            base.EnqueueWithInfo(commandText);
+  FROM remote.arsoe_RET;");
         }
 
         #endregion // Methods

@@ -39,44 +39,40 @@ namespace Lordaren.Ede.Data.Migrations
 
         private void Create_QCRI()
         {
-            string commandText =
+            base.EnqueueWithInfo(
     @"CREATE VIEW arsoe.QCRI
 AS
   SELECT *
-  FROM remote.arsoe_QCRI;";
-            base.EnqueueWithInfo(commandText);
+  FROM remote.arsoe_QCRI;");
         }
 
         private void Create_QVAD()
         {
-            string commandText =
+            base.EnqueueWithInfo(
     @"CREATE VIEW arsoe.QVAD
 AS
   SELECT *
-  FROM remote.arsoe_QVAD;";
-            base.EnqueueWithInfo(commandText);
+  FROM remote.arsoe_QVAD;");
         }
 
         private void Create_QVAE()
         {
-            string commandText =
+            base.EnqueueWithInfo(
     @"CREATE VIEW arsoe.QVAE
 AS
   SELECT *
-  FROM remote.arsoe_QVAE;";
-            base.EnqueueWithInfo(commandText);
+  FROM remote.arsoe_QVAE;");
         }
 
         private void Create_Views()
         {
-            string commandText =
+            base.EnqueueWithInfo(
     @"CREATE VIEW arsoe.V_SUIVI_APCA
 AS
   SELECT *
-  FROM remote.arsoe_V_SUIVI_APCA;";
-            base.EnqueueWithInfo(commandText);
+  FROM remote.arsoe_V_SUIVI_APCA;");
 
-            commandText =
+            base.EnqueueWithInfo(
     @"CREATE PROCEDURE arsoe.sp_get_V_SUIVI_APCA
        @CpCheptel char(2),
        @Cheptel char(8),
@@ -86,10 +82,9 @@ AS
 BEGIN
   SELECT * FROM arsoe.V_SUIVI_APCA
   WHERE ((CpCheptel=@CpCheptel) AND (Cheptel=@Cheptel) AND (Periode=@Periode) AND (Critere=@Critere))
-END";
-            base.EnqueueWithInfo(commandText);
+END");
 
-            commandText =
+            base.EnqueueWithInfo(
     @"CREATE PROCEDURE arsoe.sp_getcol_V_SUIVI_APCA
        @CpCheptel char(2),
        @Cheptel char(8),
@@ -99,10 +94,9 @@ BEGIN
   SELECT * FROM arsoe.V_SUIVI_APCA
   WHERE ((CpCheptel=@CpCheptel) AND (Cheptel=@Cheptel) AND (Periode=@Periode))
   ORDER BY Critere
-END";
-            base.EnqueueWithInfo(commandText);
+END");
 
-            commandText =
+            base.EnqueueWithInfo(
     @"CREATE PROCEDURE arsoe.sp_getcol_V_SUIVI_APCA_PeriodeCritere
        @Periode char(6),
        @Critere char(6)
@@ -111,8 +105,7 @@ BEGIN
   SELECT * FROM arsoe.V_SUIVI_APCA
   WHERE ((Periode=@Periode) AND (Critere=@Critere))
   ORDER BY Cheptel
-END";
-            base.EnqueueWithInfo(commandText);
+END");
         }
 
         #endregion // Methods

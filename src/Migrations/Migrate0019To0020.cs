@@ -43,44 +43,40 @@ namespace Lordaren.Ede.Data.Migrations
 
         private void Create_BOCLUL()
         {
-            string commandText =
+            base.EnqueueWithInfo(
     @"CREATE VIEW arsoe.BOCLUL
 AS
   SELECT *
-  FROM remote.arsoe_BOCLUL;";
-            base.EnqueueWithInfo(commandText);
+  FROM remote.arsoe_BOCLUL;");
         }
 
         private void Create_ULCLDB()
         {
-            string commandText =
+            base.EnqueueWithInfo(
     @"CREATE VIEW arsoe.ULCLDB
 AS
   SELECT *
-  FROM remote.arsoe_ULCLDB;";
-            base.EnqueueWithInfo(commandText);
+  FROM remote.arsoe_ULCLDB;");
         }
 
         private void Create_CHEZOO()
         {
-            string commandText =
+            base.EnqueueWithInfo(
     @"CREATE VIEW arsoe.CHEZOO
 AS
   SELECT *
-  FROM remote.arsoe_CHEZOO;";
-            base.EnqueueWithInfo(commandText);
+  FROM remote.arsoe_CHEZOO;");
         }
 
         private void Create_ULTYCO()
         {
-            string commandText =
+            base.EnqueueWithInfo(
     @"CREATE VIEW arsoe.ULTYCO
 AS
   SELECT *
-  FROM remote.arsoe_ULTYCO;";
-            base.EnqueueWithInfo(commandText);
+  FROM remote.arsoe_ULTYCO;");
 
-            commandText =
+            base.EnqueueWithInfo(
     @"CREATE PROCEDURE arsoe.sp_get_ULTYCO_CheptelDt
        @Cheptel char(8),
        @DtRech date
@@ -90,10 +86,9 @@ BEGIN
   WHERE ((Cheptel=@Cheptel) AND (COSU=0)
      AND (((DACOCL<=@DtRech) AND (DAFICL IS NULL))
        OR ((DACOCL<=@DtRech) AND (DAFICL>=@DtRech))))
-END";
-            base.EnqueueWithInfo(commandText);
+END");
 
-            commandText =
+            base.EnqueueWithInfo(
     @"CREATE PROCEDURE arsoe.sp_getcol_ULTYCO
        @Cheptel char(8)
 AS
@@ -101,28 +96,25 @@ BEGIN
   SELECT * FROM arsoe.ULTYCO
   WHERE (Cheptel=@Cheptel) AND (COSU=0)
   ORDER BY DACOCL ASC
-END";
-            base.EnqueueWithInfo(commandText);
+END");
         }
 
         private void Create_CHCCPO()
         {
-            string commandText =
+            base.EnqueueWithInfo(
     @"CREATE VIEW arsoe.CHCCPO
 AS
   SELECT *
-  FROM remote.arsoe_CHCCPO;";
-            base.EnqueueWithInfo(commandText);
+  FROM remote.arsoe_CHCCPO;");
         }
 
         private void Create_BUL_BOVIUL()
         {
-            string commandText =
+            base.EnqueueWithInfo(
     @"CREATE VIEW arsoe.BUL_BOVIUL
 AS
   SELECT *
-  FROM remote.arsoe_BUL_BOVIUL;";
-            base.EnqueueWithInfo(commandText);
+  FROM remote.arsoe_BUL_BOVIUL;");
         }
 
         #endregion // Methods

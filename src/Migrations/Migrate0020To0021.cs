@@ -50,82 +50,74 @@ namespace Lordaren.Ede.Data.Migrations
 
         private void Create_RVAE()
         {
-            string commandText =
+            base.EnqueueWithInfo(
     @"CREATE VIEW arsoe.RVAE
 AS
   SELECT *
-  FROM remote.arsoe_RVAE;";
-            base.EnqueueWithInfo(commandText);
+  FROM remote.arsoe_RVAE;");
         }
 
         private void Create_RVAM()
         {
-            string commandText =
+            base.EnqueueWithInfo(
     @"CREATE VIEW arsoe.RVAM
 AS
   SELECT *
-  FROM remote.arsoe_RVAM;";
-            base.EnqueueWithInfo(commandText);
+  FROM remote.arsoe_RVAM;");
         }
 
         private void Create_RVAQ()
         {
-            string commandText =
+            base.EnqueueWithInfo(
     @"CREATE VIEW arsoe.RVAQ
 AS
   SELECT *
-  FROM remote.arsoe_RVAQ;";
-            base.EnqueueWithInfo(commandText);
+  FROM remote.arsoe_RVAQ;");
         }
 
         private void Create_RCRI()
         {
-            string commandText =
+            base.EnqueueWithInfo(
     @"CREATE VIEW arsoe.RCRI
 AS
   SELECT *
-  FROM remote.arsoe_RCRI;";
-            base.EnqueueWithInfo(commandText);
+  FROM remote.arsoe_RCRI;");
         }
 
         private void Create_IVFEBR()
         {
-            string commandText =
+            base.EnqueueWithInfo(
     @"CREATE VIEW arsoe.IVFEBR
 AS
   SELECT *
-  FROM remote.arsoe_IVFEBR;";
-            base.EnqueueWithInfo(commandText);
+  FROM remote.arsoe_IVFEBR;");
         }
 
         private void Create_IVFEBT()
         {
-            string commandText =
+            base.EnqueueWithInfo(
     @"CREATE VIEW arsoe.IVFEBT
 AS
   SELECT *
-  FROM remote.arsoe_IVFEBT;";
-            base.EnqueueWithInfo(commandText);
+  FROM remote.arsoe_IVFEBT;");
         }
 
         private void Create_IVMAAD()
         {
-            string commandText =
+            base.EnqueueWithInfo(
     @"CREATE VIEW arsoe.IVMAAD
 AS
   SELECT *
-  FROM remote.arsoe_IVMAAD;";
-            base.EnqueueWithInfo(commandText);
+  FROM remote.arsoe_IVMAAD;");
         }
 
         private void Create_IVPOEL()
         {
-            string commandText =
+            base.EnqueueWithInfo(
     @"CREATE VIEW arsoe.IVPOEL
 AS
   SELECT *
-  FROM remote.arsoe_IVPOEL;";
-            base.EnqueueWithInfo(commandText);
+  FROM remote.arsoe_IVPOEL;");
         }
 
         #endregion // Methods
