@@ -21,11 +21,11 @@ internal class Migrate0003To0004 : BaseSqlServerDapperUpdater {
   }
 
   private void Create_Remotes() {
-    string serverIpg = this.DBStore.DatabaseName(LordarenDatabases.ArsoeIpg);
-    this.EnqueueCreateSynonym(schemaRemote, serverIpg, schemaArsoe, "ABO_INTERNET");
-    this.EnqueueCreateSynonym(schemaRemote, serverIpg, schemaArsoe, "ADR");
-    this.EnqueueCreateSynonym(schemaRemote, serverIpg, schemaArsoe, "ANONOT");
-    this.EnqueueCreateSynonym(schemaRemote, serverIpg, schemaArsoe, "ASS");
+    string arsoeIpgDbName = this.DBStore.DatabaseName(LordarenDatabases.ArsoeIpg);
+    this.EnqueueCreateSynonym(schemaRemote, arsoeIpgDbName, schemaArsoe, "ABO_INTERNET");
+    this.EnqueueCreateSynonym(schemaRemote, arsoeIpgDbName, schemaArsoe, "ADR");
+    this.EnqueueCreateSynonym(schemaRemote, arsoeIpgDbName, schemaArsoe, "ANONOT");
+    this.EnqueueCreateSynonym(schemaRemote, arsoeIpgDbName, schemaArsoe, "ASS");
   }
 
   private void Create_ABO_INTERNET() {

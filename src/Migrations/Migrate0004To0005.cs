@@ -30,15 +30,15 @@ internal class Migrate0004To0005 : BaseSqlServerDapperUpdater {
   }
 
   private void Create_Remotes() {
-    string serverCpb = this.DBStore.DatabaseName(LordarenDatabases.ArsoeCpb);
-    this.EnqueueCreateSynonym(schemaRemote, serverCpb, schemaArsoe, "ANRG");
-    this.EnqueueCreateSynonym(schemaRemote, serverCpb, schemaArsoe, "ANRG2");
-    this.EnqueueCreateSynonym(schemaRemote, serverCpb, schemaArsoe, "V_ANRG");
-    this.EnqueueCreateSynonym(schemaRemote, serverCpb, schemaArsoe, "BOCOGE");
-    this.EnqueueCreateSynonym(schemaRemote, serverCpb, schemaArsoe, "BOFIGE");
-    this.EnqueueCreateSynonym(schemaRemote, serverCpb, schemaArsoe, "ECB");
-    this.EnqueueCreateSynonym(schemaRemote, serverCpb, schemaArsoe, "EVTREPRO");
-    this.EnqueueCreateSynonym(schemaRemote, serverCpb, schemaArsoe, "GEN");
+    string arsoeCpbDbName = this.DBStore.DatabaseName(LordarenDatabases.ArsoeCpb);
+    this.EnqueueCreateSynonym(schemaRemote, arsoeCpbDbName, schemaArsoe, "ANRG");
+    this.EnqueueCreateSynonym(schemaRemote, arsoeCpbDbName, schemaArsoe, "ANRG2");
+    this.EnqueueCreateSynonym(schemaRemote, arsoeCpbDbName, schemaArsoe, "V_ANRG");
+    this.EnqueueCreateSynonym(schemaRemote, arsoeCpbDbName, schemaArsoe, "BOCOGE");
+    this.EnqueueCreateSynonym(schemaRemote, arsoeCpbDbName, schemaArsoe, "BOFIGE");
+    this.EnqueueCreateSynonym(schemaRemote, arsoeCpbDbName, schemaArsoe, "ECB");
+    this.EnqueueCreateSynonym(schemaRemote, arsoeCpbDbName, schemaArsoe, "EVTREPRO");
+    this.EnqueueCreateSynonym(schemaRemote, arsoeCpbDbName, schemaArsoe, "GEN");
   }
 
   private void Create_ANRG() {

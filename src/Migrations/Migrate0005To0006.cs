@@ -22,11 +22,11 @@ internal class Migrate0005To0006 : BaseSqlServerDapperUpdater {
   }
 
   private void Create_Remotes() {
-    string serverCpb = this.DBStore.DatabaseName(LordarenDatabases.ArsoeCpb);
-    this.EnqueueCreateSynonym(schemaRemote, serverCpb, schemaArsoe, "FG");
-    this.EnqueueCreateSynonym(schemaRemote, serverCpb, schemaArsoe, "FG_DERNIER_MOIS");
-    this.EnqueueCreateSynonym(schemaRemote, serverCpb, schemaArsoe, "PES");
-    this.EnqueueCreateSynonym(schemaRemote, serverCpb, schemaArsoe, "RFI");
+    string arsoeCpbDbName = this.DBStore.DatabaseName(LordarenDatabases.ArsoeCpb);
+    this.EnqueueCreateSynonym(schemaRemote, arsoeCpbDbName, schemaArsoe, "FG");
+    this.EnqueueCreateSynonym(schemaRemote, arsoeCpbDbName, schemaArsoe, "FG_DERNIER_MOIS");
+    this.EnqueueCreateSynonym(schemaRemote, arsoeCpbDbName, schemaArsoe, "PES");
+    this.EnqueueCreateSynonym(schemaRemote, arsoeCpbDbName, schemaArsoe, "RFI");
   }
 
   private void Create_FG() {

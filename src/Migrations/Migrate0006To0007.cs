@@ -20,9 +20,9 @@ internal class Migrate0006To0007 : BaseSqlServerDapperUpdater {
   }
 
   private void Create_Remotes() {
-    string serverIpg = this.DBStore.DatabaseName(LordarenDatabases.ArsoeIpg);
-    this.EnqueueCreateSynonym(schemaRemote, serverIpg, schemaArsoe, "BOV");
-    this.EnqueueCreateSynonym(schemaRemote, serverIpg, schemaArsoe, "V_VELAGES");
+    string arsoeIpgDbName = this.DBStore.DatabaseName(LordarenDatabases.ArsoeIpg);
+    this.EnqueueCreateSynonym(schemaRemote, arsoeIpgDbName, schemaArsoe, "BOV");
+    this.EnqueueCreateSynonym(schemaRemote, arsoeIpgDbName, schemaArsoe, "V_VELAGES");
   }
 
   private void Create_BOV() {

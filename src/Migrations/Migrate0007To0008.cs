@@ -18,8 +18,8 @@ internal class Migrate0007To0008 : BaseSqlServerDapperUpdater {
   }
 
   private void Create_Remotes() {
-    string serverIpg = this.DBStore.DatabaseName(LordarenDatabases.ArsoeIpg);
-    this.EnqueueCreateSynonym(schemaRemote, serverIpg, schemaArsoe, "BOVIDE");
+    string arsoeIpgDbName = this.DBStore.DatabaseName(LordarenDatabases.ArsoeIpg);
+    this.EnqueueCreateSynonym(schemaRemote, arsoeIpgDbName, schemaArsoe, "BOVIDE");
   }
 
   private void Create_BOVIDE() {

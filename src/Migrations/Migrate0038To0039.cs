@@ -15,7 +15,7 @@ namespace Lordaren.Ede.Data.Migrations
 
     protected override void FillSqlCommands()
     {
-      CreateRemotes();
+      Create_Remotes();
       Create_Views();
       Create_MAJIC_PROG_REF_Procedures();
       Create_MAJIC_PROG_Procedures();
@@ -24,7 +24,7 @@ namespace Lordaren.Ede.Data.Migrations
       Create_MAJIC_INTRUCTIONSQL_Procedures();
     }//FillSqlCommands
 
-    void CreateRemotes()
+    void Create_Remotes()
     {
       var dbName = DBStore.DatabaseName(LordarenDatabases.InfraElevage);
 
