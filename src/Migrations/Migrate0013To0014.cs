@@ -292,7 +292,7 @@ BEGIN
 
                SET @Nb = (SELECT COUNT(*)
                FROM ref.EQUA_ETABLISSEMENT
-               WHERE ((IdEtabEquarissage=@CdEtabEquarissage) AND (DtDebutActivite>=@DtDebut)))
+               WHERE ((IdEtabEquarissage=@CdEtabEquarissage) AND (DtDebutActivite>@DtDebut)))
 
           END
      ELSE
@@ -300,7 +300,7 @@ BEGIN
 
                SET @Nb = (SELECT COUNT(*)
                FROM ref.EQUA_ETABLISSEMENT
-               WHERE ((IdEtabEquarissage=@CdEtabEquarissage) AND (DtDebutActivite>=@DtDebut)) OR ((IdEtabEquarissage=@CdEtabEquarissage) AND ((DtFinActivite IS NOT NULL) AND (DtFinActivite<=@DtFin))))
+               WHERE ((IdEtabEquarissage=@CdEtabEquarissage) AND (DtDebutActivite>@DtDebut)) OR ((IdEtabEquarissage=@CdEtabEquarissage) AND ((DtFinActivite IS NOT NULL) AND (DtFinActivite<@DtFin))))
 
           END
 
@@ -323,7 +323,7 @@ BEGIN
 
                SET @Nb = (SELECT COUNT(*)
                FROM ref.EQUA_ETABLISSEMENT
-               WHERE ((IdEtabEquarissage=@CdEtabEquarissage) AND (DtDebutActivite>=@DtDebutValidite)))
+               WHERE ((IdEtabEquarissage=@CdEtabEquarissage) AND (DtDebutActivite>@DtDebutValidite)))
 
           END
      ELSE
@@ -331,7 +331,7 @@ BEGIN
 
                SET @Nb = (SELECT COUNT(*)
                FROM ref.EQUA_ETABLISSEMENT
-               WHERE ((IdEtabEquarissage=@CdEtabEquarissage) AND (DtDebutActivite>=@DtDebutValidite)) OR ((IdEtabEquarissage=@CdEtabEquarissage) AND ((DtFinActivite IS NOT NULL) AND (DtFinActivite<=@DtFinValidite))))
+               WHERE ((IdEtabEquarissage=@CdEtabEquarissage) AND (DtDebutActivite>@DtDebutValidite)) OR ((IdEtabEquarissage=@CdEtabEquarissage) AND ((DtFinActivite IS NOT NULL) AND (DtFinActivite<@DtFinValidite))))
 
           END
 
